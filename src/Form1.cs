@@ -629,7 +629,7 @@ namespace RMP_8
             // and receives.
             UdpClient receiver = new UdpClient(54330);
             receiver.EnableBroadcast = true;
-            IPAddress multicastaddress = System.Net.IPAddress.Parse("239.192.0.64");
+            IPAddress multicastaddress = System.Net.IPAddress.Parse(Environment.GetEnvironmentVariable("RMP8_DISCOVERY_ADDRESS") ?? "239.192.0.64");
             IPEndPoint groupEP = new IPEndPoint(multicastaddress, 54330);
             // Receive blocks for at most 1 second. The loop below keeps collecting replies until
             // one wait times out, and that exception ends discovery.

@@ -1,5 +1,10 @@
 using System;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Net.Sockets;
 using System.Reflection;
+using System.Threading;
 using System.Windows.Forms;
 using RMP_8;
 using Xunit;
@@ -9,15 +14,17 @@ using Xunit;
 namespace RMP_8.Tests
 {
     /// <summary>
-    /// Form1 as Program creates it, shown so that its buttons click, with its private controls
-    /// reached by name.
+    /// Form1 as Program creates it, shown so that its buttons click, with its private members
+    /// reached by name. Discovery is pointed at the stand-in unit's address.
     /// </summary>
     public sealed class FormDriver : IDisposable
     {
-        public readonly Form1 Form = new Form1();
+        public readonly Form1 Form;
 
         public FormDriver()
         {
+            Environment.SetEnvironmentVariable("RMP8_DISCOVERY_ADDRESS", "127.0.0.2");
+            Form = new Form1();
             Form.Show();
             Application.DoEvents();
         }
@@ -27,8 +34,71 @@ namespace RMP_8.Tests
             return (T)typeof(Form1).GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Static).GetValue(Form);
         }
 
+        public object Call(string method, params object[] args)
+        {
+            return typeof(Form1).GetMethod(method, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Static, null, args.Select(a => a.GetType()).ToArray(), null).Invoke(Form, args);
+        }
+
+        public string[] Log
+        {
+            get { return Get<ListBox>("lstSendFetch").Items.Cast<object>().Select(o => o.ToString()).ToArray(); }
+        }
+
+        /// <summary>Runs the message loop until the condition holds or the time is up.</summary>
+        public bool Pump(Func<bool> until, int milliseconds = 5000)
+        {
+            Stopwatch watch = Stopwatch.StartNew();
+            while (!until() && watch.ElapsedMilliseconds < milliseconds)
+            {
+                Application.DoEvents();
+                Thread.Sleep(10);
+            }
+            return until();
+        }
+
+        public bool Logged(string text, int milliseconds = 5000)
+        {
+            return Pump(() => Log.Any(l => l.Contains(text)), milliseconds);
+        }
+
+        public void Click(string button)
+        {
+            Get<Button>(button).PerformClick();
+            Application.DoEvents();
+        }
+
+        public void Click(string buttons, int index)
+        {
+            Get<Button[]>(buttons)[index].PerformClick();
+            Application.DoEvents();
+        }
+
+        /// <summary>Discover, then Connect the first unit found.</summary>
+        public void DiscoverAndConnect()
+        {
+            Click("btnDiscover");
+            Click("button2");
+            Assert.True(Logged("Connect successful"));
+        }
+
+        /// <summary>
+        /// Sends one line to a unit as a second controller would and returns its answer.
+        /// </summary>
+        public static string Ask(string address, string line)
+        {
+            using (TcpClient client = new TcpClient(address, 49280))
+            {
+                StreamWriter writer = new StreamWriter(client.GetStream()) { NewLine = "\n", AutoFlush = true };
+                writer.WriteLine(line);
+                client.ReceiveTimeout = 3000;
+                return new StreamReader(client.GetStream()).ReadLine();
+            }
+        }
+
         public void Dispose()
         {
+            Call("CloseAllTCPConnections");
+            Pump(() => false, 200);
             Form.Close();
             Form.Dispose();
         }
