@@ -514,9 +514,9 @@ namespace RMP_8
                 {
                     txtChannel[k].BackColor = Color.Green;
                     flg = 1;
-                    // UnitIdentify keeps the identified channel index for this unit. 0 means none,
-                    // so channel 0 cannot be told apart from "off" when this is restored.
-                    UnitIdentify[UnitId] = k;
+                    // UnitIdentify keeps the identified channel index plus 1 for this unit, so
+                    // that 0 still means none.
+                    UnitIdentify[UnitId] = k + 1;
                 }
                 else
                 {
@@ -885,13 +885,13 @@ namespace RMP_8
             {
                 if (TB.Text == "") TB.Text = lGain[k].Value.ToString();
                 if (!IsNumeric(TB.Text)) TB.Text = lGain[k].Value.ToString();
-                // Checked by IsNumeric first, so the text parses. Decimal input such as "12.5"
-                // passes IsNumeric but not Convert.ToInt32.
-                if (Convert.ToInt32(TB.Text) > f1)
+                // Checked by IsNumeric first, so the text parses as a number. Decimal input such
+                // as "12.5" is rounded to a whole dB here.
+                if (Convert.ToDouble(TB.Text) > f1)
                     TB.Text = f1.ToString();
-                if (Convert.ToInt32(TB.Text) < 0)
+                if (Convert.ToDouble(TB.Text) < 0)
                     TB.Text = "0";
-                TB.Text = String.Format("{0:0}", Convert.ToInt32(TB.Text));
+                TB.Text = String.Format("{0:0}", Convert.ToDouble(TB.Text));
                 // Tag is set before Value so that knob_ValueChanged sees no step over 1 and
                 // accepts the typed jump in full.
                 lGain[k].Tag = Convert.ToInt32(TB.Text);
@@ -1515,7 +1515,7 @@ namespace RMP_8
                     txtChannel[i].BackColor = col_NewInActiveBtn;
                 }
                 // 256 marks device-level identify. LoadControlsFromUnitArrays treats any value
-                // above 8 as "device identify on" and values 1 to 8 as a channel index.
+                // above 8 as "device identify on" and values 1 to 8 as a channel index plus 1.
                 UnitIdentify[UnitId] = 256;
                 btnIdentify.BackColor = Color.SpringGreen;
                 // Device-wide identify uses channel 0 and index 0.
@@ -2076,7 +2076,7 @@ namespace RMP_8
             }
             btnIdentify.BackColor = Color.Gray;
             // Values above 8 mean device identify, set as 256 in btnIdentify_Click. Smaller
-            // positive values are a channel index into txtChannel.
+            // positive values are a channel index into txtChannel, plus 1.
             if (UnitIdentify[UnitId] > 8)
             {
                 btnIdentify.BackColor = Color.SpringGreen;
@@ -2084,7 +2084,7 @@ namespace RMP_8
             else
                 if (UnitIdentify[UnitId] > 0)
                 {
-                    txtChannel[UnitIdentify[UnitId]].BackColor = Color.Green;
+                    txtChannel[UnitIdentify[UnitId] - 1].BackColor = Color.Green;
                 }
             for (int i = 0; i < 8; i++)
             {

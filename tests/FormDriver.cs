@@ -73,6 +73,21 @@ namespace RMP_8.Tests
             Application.DoEvents();
         }
 
+        /// <summary>Clicks a control that has no PerformClick, such as a channel name.</summary>
+        public void Click(Control control)
+        {
+            typeof(Control).GetMethod("OnClick", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(control, new object[] { EventArgs.Empty });
+            Application.DoEvents();
+        }
+
+        /// <summary>Types text into a box and presses Enter.</summary>
+        public void Type(TextBox box, string text)
+        {
+            box.Text = text;
+            typeof(Control).GetMethod("OnKeyDown", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(box, new object[] { new KeyEventArgs(Keys.Enter) });
+            Application.DoEvents();
+        }
+
         /// <summary>Discover, then Connect the first unit found.</summary>
         public void DiscoverAndConnect()
         {
