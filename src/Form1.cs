@@ -965,10 +965,10 @@ namespace RMP_8
                         // Tag holds the unit's IP address, filled from the discovery reply.
                         IPEndPoint serverEP = new IPEndPoint(IPAddress.Parse(bUnitID[UnitId].Tag.ToString()), 49280); // server IP on User Interface
 
-                        clientSocket[UnitId].BeginConnect(serverEP, new AsyncCallback(ConnectCallback), clientSocket[UnitId]);
-                        // Reset comes after BeginConnect. A callback that finishes very quickly
-                        // could set the event before it is cleared here.
+                        // Reset comes before BeginConnect, so that a callback that finishes very
+                        // quickly still signals the wait below.
                         connectDone.Reset();
+                        clientSocket[UnitId].BeginConnect(serverEP, new AsyncCallback(ConnectCallback), clientSocket[UnitId]);
                         // Waits at most 2 seconds. A later completion still marks the unit
                         // connected in ConnectCallback, though the button stays uncoloured.
                         Boolean success = connectDone.WaitOne(TimeSpan.FromSeconds(2));
