@@ -73,19 +73,51 @@ namespace RMP_8.Tests
             Application.DoEvents();
         }
 
+        /// <summary>Raises a control's event as the user's action would, by its On method.</summary>
+        public void Raise(Control control, string onEvent, EventArgs e)
+        {
+            typeof(Control).GetMethod(onEvent, BindingFlags.Instance | BindingFlags.NonPublic).Invoke(control, new object[] { e });
+            Application.DoEvents();
+        }
+
         /// <summary>Clicks a control that has no PerformClick, such as a channel name.</summary>
         public void Click(Control control)
         {
-            typeof(Control).GetMethod("OnClick", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(control, new object[] { EventArgs.Empty });
-            Application.DoEvents();
+            Raise(control, "OnClick", EventArgs.Empty);
+        }
+
+        /// <summary>
+        /// Clicks with the Ctrl key held, pressed on this X display by xdotool.
+        /// </summary>
+        public void CtrlClick(Control control)
+        {
+            Process.Start("xdotool", "windowfocus --sync " + Form.Handle.ToInt64()).WaitForExit();
+            Process.Start("xdotool", "keydown ctrl").WaitForExit();
+            try
+            {
+                Assert.True(Pump(() => Control.ModifierKeys == Keys.Control));
+                Click(control);
+            }
+            finally
+            {
+                Process.Start("xdotool", "keyup ctrl").WaitForExit();
+                Pump(() => Control.ModifierKeys == Keys.None);
+            }
+        }
+
+        /// <summary>
+        /// True once the unit has answered the line, which the program sent exactly once.
+        /// </summary>
+        public bool Answered(string line)
+        {
+            return Logged("Processing : OK " + line) && Log.Count(l => l.StartsWith("Sending") && l.Contains(line + "\n")) == 1;
         }
 
         /// <summary>Types text into a box and presses Enter.</summary>
         public void Type(TextBox box, string text)
         {
             box.Text = text;
-            typeof(Control).GetMethod("OnKeyDown", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(box, new object[] { new KeyEventArgs(Keys.Enter) });
-            Application.DoEvents();
+            Raise(box, "OnKeyDown", new KeyEventArgs(Keys.Enter));
         }
 
         /// <summary>Discover, then Connect the first unit found.</summary>
@@ -93,7 +125,7 @@ namespace RMP_8.Tests
         {
             Click("btnDiscover");
             Click("button2");
-            Assert.True(Logged("Connect successful"));
+            Assert.True(Logged("Connect successful"), string.Join(" / ", Log));
         }
 
         /// <summary>

@@ -6,8 +6,7 @@ using Xunit;
 namespace RMP_8.Tests
 {
     /// <summary>
-    /// Discover, Connect, channel switches, Recall, unit-side changes and the link watch against
-    /// the stand-in unit.
+    /// Discover, Connect, Recall, unit-side changes and the link watch against the stand-in unit.
     /// </summary>
     public class NetworkJobTests
     {
@@ -57,20 +56,6 @@ namespace RMP_8.Tests
                 driver.Click("button2");
                 Assert.True(driver.Logged("Connect Timeout"));
                 Assert.Equal(Color.FromArgb(249, 168, 25), driver.Get<Button[]>("bUnitID")[0].BackColor);
-            }
-        }
-
-        [Fact]
-        public void ChannelSwitchSendsSetThatUnitHolds()
-        {
-            using (new Units("Alpha"))
-            using (var driver = new FormDriver())
-            {
-                driver.DiscoverAndConnect();
-                driver.Click("b48V", 1);
-                Assert.True(driver.Logged("Sending : set IO:Current/InCh/48VOn 1 0 1"));
-                Assert.Equal(Color.Green, driver.Get<Button[]>("b48V")[1].BackColor);
-                Assert.Equal("OK get IO:Current/InCh/48VOn 1 0 1", FormDriver.Ask("127.0.0.2", "get IO:Current/InCh/48VOn 1 0"));
             }
         }
 
