@@ -119,9 +119,10 @@ namespace StandInUnit
                 while ((line = reader.ReadLine()) != null)
                 {
                     string[] words = line.Split(' ');
+                    if (words.Length < 4) continue;
+                    string key = words[1] + " " + words[2] + " " + words[3];
                     if (words[0] == "set" && words.Length >= 5)
                     {
-                        string key = words[1] + " " + words[2] + " " + words[3];
                         string value = string.Join(" ", words, 4, words.Length - 4);
                         lock (values) values[key] = value;
                         lock (clients)
@@ -132,7 +133,6 @@ namespace StandInUnit
                     }
                     else if (words[0] == "get" && words.Length == 4)
                     {
-                        string key = words[1] + " " + words[2] + " " + words[3];
                         string value;
                         lock (values)
                         {
