@@ -33,7 +33,7 @@ namespace RMP_8
 
         private bool DontUpdate = false;
 
-        private static string ReceivedString = null;
+        private static string[] ReceivedString = new string[8];
         static ManualResetEvent connectDone = new ManualResetEvent(false);
         static ManualResetEvent sendDone = new ManualResetEvent(false);
         static ManualResetEvent receiveDone = new ManualResetEvent(false);
@@ -154,6 +154,7 @@ namespace RMP_8
                 if (stringWidth > hzSize)
                     hzSize = stringWidth;
             }
+            MyFont.Dispose();
             lstSendFetch.HorizontalExtent = hzSize * 2;
         }
         /// <summary>
@@ -1392,6 +1393,7 @@ namespace RMP_8
             }
             catch (SocketException ex)
             {
+                ((Socket)AR.AsyncState).Close();
                 AddText_far("ConnectCallback Socket Error : " + ex.Message);
             }
             catch (ObjectDisposedException io)
@@ -1547,13 +1549,13 @@ namespace RMP_8
         {
             int f = 0;
             // Bytes from a socket read can end in the middle of a line. The unfinished tail is
-            // therefore kept in the static ReceivedString and put in front of the next chunk. Only
-            // whole lines ending in strLF are handled here.
-            ReceivedString += Input;
-            string a1 = ReceivedString;
-            // The loop runs only while the line feed is past position 0. A chunk that starts with
-            // a bare line feed leaves that character at the head of the buffer and is not parsed.
-            while ((f = a1.IndexOf(strLF)) > 0)
+            // therefore kept in the unit's own ReceivedString and put in front of the next chunk.
+            // Only whole lines ending in strLF are handled here.
+            ReceivedString[StreamID] += Input;
+            string a1 = ReceivedString[StreamID];
+            // An empty line (a line feed at position 0) is taken too, and skipped below as too
+            // short.
+            while ((f = a1.IndexOf(strLF)) >= 0)
             {
                 string a = a1.Substring(0, f + 1);
                 a1 = a1.Substring(f + 1);
@@ -1758,7 +1760,7 @@ namespace RMP_8
                                         }
                                         catch (Exception ex)
                                         {
-                                            AddText("Stream Write Failed!" + ex.StackTrace);
+                                            AddText_far("Stream Write Failed!" + ex.StackTrace);
                                         }
                                     }
                                 }
@@ -1862,9 +1864,9 @@ namespace RMP_8
                 }
             }
             // Whatever follows the last line feed is kept for the next call. This means a line
-            // split across two reads is parsed once, after its second half arrives. This buffer is
-            // shared by all units because it is static.
-            ReceivedString = a1;
+            // split across two reads is parsed once, after its second half arrives. Each unit has
+            // its own buffer, so a partial line is finished only by the same unit's next read.
+            ReceivedString[StreamID] = a1;
         }
         /// <summary>
         /// Resets the channel controls and names to defaults, selects tab 0 and closes every
@@ -1878,7 +1880,9 @@ namespace RMP_8
             {
                 b48V[i].BackColor = Color.Gray;
                 // Setting the knob here raises ValueChanged. Sends are skipped because every unit
-                // has just been marked disconnected.
+                // has just been marked disconnected. Tag is set first, so the knob goes to 0 in one
+                // jump.
+                lGain[i].Tag = 0;
                 lGain[i].Value = 0;
                 bHPF[i].BackColor = Color.Gray;
                 bPad[i].BackColor = Color.Gray;
@@ -1926,9 +1930,9 @@ namespace RMP_8
                     }
                     if (clientSocket[WhichOne] != null)
                     {
-                        // Only shuts the socket down. The Socket object stays in clientSocket
-                        // until the next connect replaces it.
+                        // Shuts the socket down, then closes it to release its handle.
                         clientSocket[WhichOne].Shutdown(SocketShutdown.Both);
+                        clientSocket[WhichOne].Close();
                         AddText("Client socket disconnected");
                     }
                 }

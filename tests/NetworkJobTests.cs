@@ -16,7 +16,11 @@ namespace RMP_8.Tests
             using (new Units("Alpha", "Beta"))
             using (var driver = new FormDriver())
             {
+                KnobControl.KnobControl knob = driver.Get<KnobControl.KnobControl[]>("lGain")[0];
+                knob.Tag = 20;
+                knob.Value = 20;
                 driver.Click("btnDiscover");
+                Assert.Equal(0, knob.Value);
                 Button[] tabs = driver.Get<Button[]>("bUnitID");
                 Assert.Equal(new[] { "Alpha", "Beta", "---" }, new[] { tabs[0].Text, tabs[1].Text, tabs[2].Text });
                 Assert.Equal(new object[] { "127.0.0.2", "127.0.0.3" }, new[] { tabs[0].Tag, tabs[1].Tag });

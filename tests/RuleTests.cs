@@ -24,9 +24,12 @@ namespace RMP_8.Tests
                 KnobControl.KnobControl knob = driver.Get<KnobControl.KnobControl[]>("lGain")[2];
                 Receive(driver, "NOTIFY set IO:Current/InCh/HAGain 2 0 1");
                 Assert.Equal(0, knob.Value);
+                // A whole line from another unit in between keeps to its own unit.
+                Receive(driver, "NOTIFY set IO:Current/InCh/PadOn 3 0 1\n", 1);
                 Receive(driver, "7\n");
                 Assert.Equal(17, knob.Value);
                 Assert.Equal(17, driver.Get<int[,]>("ChannelGain")[0, 2]);
+                Assert.Equal(1, driver.Get<int[,]>("ChannelPad")[1, 3]);
             }
         }
 
@@ -35,7 +38,7 @@ namespace RMP_8.Tests
         {
             using (var driver = new FormDriver())
             {
-                Receive(driver, "NOTIFY set IO:Current/InCh/PadOn 2 1\nNOTIFY set IO:Current/InCh/PadOn 8 0 1\nNOTIFY set IO:Current/InCh/PadOn -1 0 1\nNOTIFY set IO:Current/InCh/PadOn 3 0 1\n");
+                Receive(driver, "NOTIFY set IO:Current/InCh/PadOn 2 1\n\nNOTIFY set IO:Current/InCh/PadOn 8 0 1\nNOTIFY set IO:Current/InCh/PadOn -1 0 1\nNOTIFY set IO:Current/InCh/PadOn 3 0 1\n");
                 Button[] pads = driver.Get<Button[]>("bPad");
                 Assert.Equal(Color.Gray, pads[2].BackColor);
                 Assert.Equal(Color.Green, pads[3].BackColor);
