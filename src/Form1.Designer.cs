@@ -17,7 +17,7 @@ namespace RMP_8
         private System.Windows.Forms.Label label5;
         private System.Windows.Forms.Button btnIdentify;
         private System.Windows.Forms.Button bRecall;
-        private System.Windows.Forms.Button button2;
+        private System.Windows.Forms.Button btnConnect;
         private System.Windows.Forms.Button btnDiscover;
         private System.Windows.Forms.PictureBox pictureBox1;
 
@@ -47,7 +47,7 @@ namespace RMP_8
             this.label5 = new System.Windows.Forms.Label();
             this.btnIdentify = new System.Windows.Forms.Button();
             this.bRecall = new System.Windows.Forms.Button();
-            this.button2 = new System.Windows.Forms.Button();
+            this.btnConnect = new System.Windows.Forms.Button();
             this.btnDiscover = new System.Windows.Forms.Button();
             this.pictureBox1 = new System.Windows.Forms.PictureBox();
             this.panel1.SuspendLayout();
@@ -168,7 +168,7 @@ namespace RMP_8
             this.panel1.Controls.Add(this.label5);
             this.panel1.Controls.Add(this.btnIdentify);
             this.panel1.Controls.Add(this.bRecall);
-            this.panel1.Controls.Add(this.button2);
+            this.panel1.Controls.Add(this.btnConnect);
             this.panel1.Controls.Add(this.btnDiscover);
             this.panel1.Location = new System.Drawing.Point(12, 49);
             this.panel1.Name = "panel1";
@@ -239,18 +239,18 @@ namespace RMP_8
             this.bRecall.UseVisualStyleBackColor = false;
             this.bRecall.Click += new System.EventHandler(this.bRecall_Click);
             // 
-            // button2
+            // btnConnect
             // 
-            this.button2.BackColor = System.Drawing.Color.Gray;
-            this.button2.FlatStyle = System.Windows.Forms.FlatStyle.Popup;
-            this.button2.ForeColor = System.Drawing.SystemColors.Info;
-            this.button2.Location = new System.Drawing.Point(382, 3);
-            this.button2.Name = "button2";
-            this.button2.Size = new System.Drawing.Size(130, 31);
-            this.button2.TabIndex = 20;
-            this.button2.Text = "Connect";
-            this.button2.UseVisualStyleBackColor = false;
-            this.button2.Click += new System.EventHandler(this.button2_Click);
+            this.btnConnect.BackColor = System.Drawing.Color.Gray;
+            this.btnConnect.FlatStyle = System.Windows.Forms.FlatStyle.Popup;
+            this.btnConnect.ForeColor = System.Drawing.SystemColors.Info;
+            this.btnConnect.Location = new System.Drawing.Point(382, 3);
+            this.btnConnect.Name = "btnConnect";
+            this.btnConnect.Size = new System.Drawing.Size(130, 31);
+            this.btnConnect.TabIndex = 20;
+            this.btnConnect.Text = "Connect";
+            this.btnConnect.UseVisualStyleBackColor = false;
+            this.btnConnect.Click += new System.EventHandler(this.btnConnect_Click);
             // 
             // btnDiscover
             // 
@@ -264,7 +264,7 @@ namespace RMP_8
             this.btnDiscover.TabIndex = 19;
             this.btnDiscover.Text = "Discover";
             this.btnDiscover.UseVisualStyleBackColor = false;
-            this.btnDiscover.Click += new System.EventHandler(this.button1_Click);
+            this.btnDiscover.Click += new System.EventHandler(this.btnDiscover_Click);
             // 
             // pictureBox1
             // 

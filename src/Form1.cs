@@ -146,15 +146,15 @@ namespace RMP_8
             lstSendFetch.TopIndex = ((lstSendFetch.Items.Count) - 1);
             lstSendFetch.HorizontalScrollbar = true;
 
-            Graphics MyFont = lstSendFetch.CreateGraphics();
+            Graphics g = lstSendFetch.CreateGraphics();
             int hzSize = 0;
             for (int x = 0; x < lstSendFetch.Items.Count; x++)
             {
-                int stringWidth = (int)MyFont.MeasureString(lstSendFetch.Items[x].ToString(), lstSendFetch.Font).Width;
+                int stringWidth = (int)g.MeasureString(lstSendFetch.Items[x].ToString(), lstSendFetch.Font).Width;
                 if (stringWidth > hzSize)
                     hzSize = stringWidth;
             }
-            MyFont.Dispose();
+            g.Dispose();
             lstSendFetch.HorizontalExtent = hzSize * 2;
         }
         /// <summary>
@@ -528,7 +528,7 @@ namespace RMP_8
                 SendToRMP(cIdentify, k, flg);
             }
         }
-        private void button1_Click(object sender, EventArgs e)
+        private void btnDiscover_Click(object sender, EventArgs e)
         {
             string returnData = "";
             int pos = 0;
@@ -949,7 +949,7 @@ namespace RMP_8
             catch { } // just dismiss errors but return false
             return false;
         }
-        private void button2_Click(object sender, EventArgs e)
+        private void btnConnect_Click(object sender, EventArgs e)
         {
             {
                 // Connects only a discovered unit that is not already connected. Tag "---" marks
@@ -991,7 +991,7 @@ namespace RMP_8
                 }
                 else
                 {
-                    button2.BackColor = Color.Gray;
+                    btnConnect.BackColor = Color.Gray;
                 }
             }
         }
@@ -1388,7 +1388,7 @@ namespace RMP_8
                 Array.Clear(state.buffer, 0, state.buffer.Length);
                 client.BeginReceive(state.buffer, 0, state.buffer.Length, SocketFlags.None, new AsyncCallback(ReceiveCallback), state);
                 // Signalled last, after the stream and read are in place. A successful wait in
-                // button2_Click therefore means the unit is ready to send to.
+                // btnConnect_Click therefore means the unit is ready to send to.
                 connectDone.Set();
             }
             catch (SocketException ex)
@@ -1875,7 +1875,7 @@ namespace RMP_8
         private void InitControls()
         {
             btnIdentify.BackColor = Color.Gray;
-            button2.BackColor = Color.Gray;
+            btnConnect.BackColor = Color.Gray;
             for (int i = 0; i < 8; i++)
             {
                 b48V[i].BackColor = Color.Gray;

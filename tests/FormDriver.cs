@@ -124,7 +124,7 @@ namespace RMP_8.Tests
         public void DiscoverAndConnect()
         {
             Click("btnDiscover");
-            Click("button2");
+            Click("btnConnect");
             Assert.True(Logged("Connect successful"), string.Join(" / ", Log));
         }
 

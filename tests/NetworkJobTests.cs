@@ -57,7 +57,7 @@ namespace RMP_8.Tests
             {
                 using (new Units("Alpha"))
                     driver.Click("btnDiscover");
-                driver.Click("button2");
+                driver.Click("btnConnect");
                 Assert.True(driver.Logged("Connect Timeout"));
                 Assert.Equal(Color.FromArgb(249, 168, 25), driver.Get<Button[]>("bUnitID")[0].BackColor);
             }
