@@ -831,8 +831,6 @@ namespace RMP_8
                 // example, channel 2 at 24 dB gives "set IO:Current/InCh/HAGain 2 0 24\n". Channel
                 // numbers start at 0, while the labels start at 1.
                 string s1 = strSet + " " + ParameterNames[Param] + " " + Channel.ToString() + " " + 0.ToString() + " " + Val.ToString() + strEnding;
-            
-                string s = s1;
 
                 if (stm[UnitId] != null)
                 {
@@ -842,7 +840,6 @@ namespace RMP_8
                     try
                     {
                         stm[UnitId].Write(byteSend, 0, byteSend.Length);
-                        Byte[] bytesReceived = new Byte[100];
                     }
                     catch
                     {
@@ -866,7 +863,6 @@ namespace RMP_8
                     try
                     {
                         stm[UnitId].Write(byteSend, 0, byteSend.Length);
-                        Byte[] bytesReceived = new Byte[100];
                     }
                     catch
                     {
@@ -1176,14 +1172,11 @@ namespace RMP_8
                 return;
             }
             string s;
-            String s1;
             ASCIIEncoding asciiEncoding = new ASCIIEncoding();
             byte[] byteSend;
             for (int i = 0; i < 8; i++)
             {
                 s = "get " + ParameterNames[cGAIN] + " " + i.ToString() + " 0" + strEnding;
-                s1 = "OK get " + ParameterNames[cGAIN] + " " + i.ToString() + " 0";
-                asciiEncoding = new ASCIIEncoding();
                 byteSend = asciiEncoding.GetBytes(s);
                 try
                 {
@@ -1197,8 +1190,6 @@ namespace RMP_8
             for (int i = 0; i < 8; i++)
             {
                 s = "get " + ParameterNames[c48VON] + " " + i.ToString() + " 0" + strEnding;
-                s1 = "OK get " + ParameterNames[c48VON] + " " + i.ToString() + " 0";
-                asciiEncoding = new ASCIIEncoding();
                 byteSend = asciiEncoding.GetBytes(s);
                 try
                 {
@@ -1212,8 +1203,6 @@ namespace RMP_8
             for (int i = 0; i < 8; i++)
             {
                 s = "get " + ParameterNames[cHPF] + " " + i.ToString() + " 0" + strEnding;
-                s1 = "OK get " + ParameterNames[cHPF] + " " + i.ToString() + " 0";
-                asciiEncoding = new ASCIIEncoding();
                 byteSend = asciiEncoding.GetBytes(s);
                 try
                 {
@@ -1227,8 +1216,6 @@ namespace RMP_8
             for (int i = 0; i < 8; i++)
             {
                 s = "get " + ParameterNames[cPad] + " " + i.ToString() + " 0" + strEnding;
-                s1 = "OK get " + ParameterNames[cPad] + " " + i.ToString() + " 0";
-                asciiEncoding = new ASCIIEncoding();
                 byteSend = asciiEncoding.GetBytes(s);
                 try
                 {
@@ -1242,8 +1229,6 @@ namespace RMP_8
             for (int i = 0; i < 8; i++)
             {
                 s = "get " + ParameterNames[cPol] + " " + i.ToString() + " 0" + strEnding;
-                s1 = "OK get " + ParameterNames[cPol] + " " + i.ToString() + " 0";
-                asciiEncoding = new ASCIIEncoding();
                 byteSend = asciiEncoding.GetBytes(s);
                 try
                 {
@@ -1257,8 +1242,6 @@ namespace RMP_8
             for (int i = 0; i < 8; i++)
             {
                 s = "get " + ParameterNames[cGC] + " " + i.ToString() + " 0" + strEnding;
-                s1 = "OK get " + ParameterNames[cGC] + " " + i.ToString() + " 0";
-                asciiEncoding = new ASCIIEncoding();
                 byteSend = asciiEncoding.GetBytes(s);
                 try
                 {
@@ -1276,8 +1259,6 @@ namespace RMP_8
                 if (bGC[i].BackColor != Color.Gray)
                 {
                     s = "get " + ParameterNames[cGCValue] + " " + i.ToString() + " 0" + strEnding;
-                    s1 = "OK get " + ParameterNames[cGCValue] + " " + i.ToString() + " 0";
-                    asciiEncoding = new ASCIIEncoding();
                     byteSend = asciiEncoding.GetBytes(s);
                     try
                     {
@@ -1292,8 +1273,6 @@ namespace RMP_8
             for (int i = 0; i < 8; i++)
             {
                 s = "get " + ParameterNames[cLine] + " " + i.ToString() + " 0" + strEnding;
-                s1 = "OK get " + ParameterNames[cLine] + " " + i.ToString() + " 0";
-                asciiEncoding = new ASCIIEncoding();
                 byteSend = asciiEncoding.GetBytes(s);
                 try
                 {
@@ -1307,8 +1286,6 @@ namespace RMP_8
             for (int i = 0; i < 8; i++)
             {
                 s = "get " + ParameterNames[cName] + " " + i.ToString() + " 0" + strEnding;
-                s1 = "OK get " + ParameterNames[cName] + " " + i.ToString() + " 0";
-                asciiEncoding = new ASCIIEncoding();
                 byteSend = asciiEncoding.GetBytes(s);
                 try
                 {
@@ -1321,7 +1298,6 @@ namespace RMP_8
             }
             // Front-panel lock is asked for once per unit, with channel and index both 0.
             s = "get " + strFPLock + " 0 0" + strEnding;
-            asciiEncoding = new ASCIIEncoding();
             byteSend = asciiEncoding.GetBytes(s);
             try
             {
@@ -1538,7 +1514,6 @@ namespace RMP_8
                 // Writes without checking connection state. The stream write fails into the catch
                 // when no unit is connected.
                 stm[UnitId].Write(byteSend, 0, byteSend.Length);
-                Byte[] bytesReceived = new Byte[100];
             }
             catch
             {
@@ -2142,7 +2117,6 @@ namespace RMP_8
             try
             {
                 stm[UnitId].Write(byteSend, 0, byteSend.Length);
-                Byte[] bytesReceived = new Byte[100];
             }
             catch
             {
