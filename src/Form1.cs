@@ -176,9 +176,7 @@ namespace RMP_8
                 for (int i = 0; i < 8; i++)
                 {
                     Button lblunit = new Button();
-                    lblunit.Anchor = (AnchorStyles)(
-                            ((AnchorStyles.Top | AnchorStyles.Bottom) |
-                              AnchorStyles.Left) | AnchorStyles.Right);
+                    lblunit.Anchor = AnchorStyles.Top | AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right;
                     lblunit.TextAlign = System.Drawing.ContentAlignment.MiddleCenter;
                     lblunit.BackColor = Color.Gray;
                     lblunit.Text = "---";
@@ -201,7 +199,7 @@ namespace RMP_8
                 {
                     TableLayoutPanel TLP = new TableLayoutPanel();
                     TLP.BackColor = col_NewGrey;
-                    TLP.Anchor = (AnchorStyles)(((AnchorStyles.Top | AnchorStyles.Bottom) | AnchorStyles.Left) | AnchorStyles.Right);
+                    TLP.Anchor = AnchorStyles.Top | AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right;
                     TLP.Location = new Point(3, 3);
                     TLP.Margin = new Padding(3);
                     TLP.RowCount = 8;
@@ -219,9 +217,7 @@ namespace RMP_8
                     tlp_Channels.Controls.Add(TLP, i, q);
 
                     TableLayoutPanel TLP1 = new TableLayoutPanel();
-                    TLP1.Anchor = (AnchorStyles)(
-                            ((AnchorStyles.Top | AnchorStyles.Bottom) |
-                              AnchorStyles.Left) | AnchorStyles.Right);
+                    TLP1.Anchor = AnchorStyles.Top | AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right;
                     TLP1.Location = new Point(3, 3);
                     TLP1.Margin = new Padding(3);
                     TLP1.RowCount = 1;
@@ -231,9 +227,7 @@ namespace RMP_8
                     TLP1.ColumnStyles.Add(new ColumnStyle(SizeType.Percent, 100.0F / 2.0F));   //pad
 
                     TableLayoutPanel TLP2 = new TableLayoutPanel();
-                    TLP2.Anchor = (AnchorStyles)(
-                            ((AnchorStyles.Top | AnchorStyles.Bottom) |
-                              AnchorStyles.Left) | AnchorStyles.Right);
+                    TLP2.Anchor = AnchorStyles.Top | AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right;
                     TLP2.Location = new Point(3, 3);
                     TLP2.Margin = new Padding(3);
                     TLP2.RowCount = 1;
@@ -243,9 +237,7 @@ namespace RMP_8
                     TLP2.ColumnStyles.Add(new ColumnStyle(SizeType.Percent, 100.0F / 2.0F));   //hpf,pol
 
                     TableLayoutPanel TLP3 = new TableLayoutPanel();
-                    TLP3.Anchor = (AnchorStyles)(
-                            ((AnchorStyles.Top | AnchorStyles.Bottom) |
-                              AnchorStyles.Left) | AnchorStyles.Right);
+                    TLP3.Anchor = AnchorStyles.Top | AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right;
                     TLP3.Location = new Point(3, 3);
                     TLP3.Margin = new Padding(3);
                     TLP3.RowCount = 1;
@@ -255,9 +247,7 @@ namespace RMP_8
                     TLP3.ColumnStyles.Add(new ColumnStyle(SizeType.Percent, 100.0F / 2.0F));   //gc,text
 
                     TableLayoutPanel TLP4 = new TableLayoutPanel();
-                    TLP4.Anchor = (AnchorStyles)(
-                            ((AnchorStyles.Top | AnchorStyles.Bottom) |
-                              AnchorStyles.Left) | AnchorStyles.Right);
+                    TLP4.Anchor = AnchorStyles.Top | AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right;
                     TLP4.Location = new Point(3, 3);
                     TLP4.Margin = new Padding(3);
                     TLP4.RowCount = 1;
@@ -267,7 +257,7 @@ namespace RMP_8
                     TLP4.ColumnStyles.Add(new ColumnStyle(SizeType.Percent, 100.0F / 2.0F));   //line
 
                     TextBox ChannelName = new TextBox();
-                    ChannelName.Anchor = (AnchorStyles)(((AnchorStyles.Top | AnchorStyles.Bottom) | AnchorStyles.Left) | AnchorStyles.Right);
+                    ChannelName.Anchor = AnchorStyles.Top | AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right;
                     ChannelName.TextAlign = System.Windows.Forms.HorizontalAlignment.Center;
                     ChannelName.ForeColor = System.Drawing.SystemColors.Info;
                     ChannelName.BackColor = col_NewInActiveBtn;
@@ -283,9 +273,7 @@ namespace RMP_8
                     txtChannel[q * 8 + i] = ChannelName;
 
                     Button b48 = new Button();
-                    b48.Anchor = (AnchorStyles)(
-                            ((AnchorStyles.Top | AnchorStyles.Bottom) |
-                              AnchorStyles.Left) | AnchorStyles.Right);
+                    b48.Anchor = AnchorStyles.Top | AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right;
                     b48.TextAlign = System.Drawing.ContentAlignment.MiddleCenter;
                     b48.BackColor = Color.Gray;
                     b48.ForeColor = Color.White;
@@ -300,9 +288,7 @@ namespace RMP_8
                     b48V[q * 8 + i] = b48;
 
                     Button bPadOn = new Button();
-                    bPadOn.Anchor = (AnchorStyles)(
-                            ((AnchorStyles.Top | AnchorStyles.Bottom) |
-                              AnchorStyles.Left) | AnchorStyles.Right);
+                    bPadOn.Anchor = AnchorStyles.Top | AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right;
                     bPadOn.TextAlign = System.Drawing.ContentAlignment.MiddleCenter;
                     bPadOn.BackColor = Color.Gray;
                     bPadOn.ForeColor = Color.White;
@@ -316,7 +302,7 @@ namespace RMP_8
                     bPad[q * 8 + i] = bPadOn;
 
                     KnobControl.KnobControl kc = new KnobControl.KnobControl();
-                    kc.Anchor = (AnchorStyles)((AnchorStyles.Top | AnchorStyles.Left));
+                    kc.Anchor = AnchorStyles.Top | AnchorStyles.Left;
                     // Gain range is 0 to 60 in 1 dB steps. Line level narrows it to 0 to 30
                     // elsewhere.
                     kc.Maximum = 60;
@@ -349,7 +335,7 @@ namespace RMP_8
                     lGain[q * 8 + i] = kc;
 
                     TextBox gv = new TextBox();
-                    gv.Anchor = (AnchorStyles)((AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right));
+                    gv.Anchor = AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right;
                     gv.TextAlign = System.Windows.Forms.HorizontalAlignment.Center;
                     gv.Font = new System.Drawing.Font(gv.Font.Name, 10, FontStyle.Regular);
                     gv.BackColor = col_NewBlack;
@@ -362,9 +348,7 @@ namespace RMP_8
                     lGainText[q * 8 + i] = gv;
 
                     Button bHPF1 = new Button();
-                    bHPF1.Anchor = (AnchorStyles)(
-                            ((AnchorStyles.Top | AnchorStyles.Bottom) |
-                              AnchorStyles.Left) | AnchorStyles.Right);
+                    bHPF1.Anchor = AnchorStyles.Top | AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right;
                     bHPF1.TextAlign = System.Drawing.ContentAlignment.MiddleCenter;
                     bHPF1.BackColor = Color.Gray;
                     bHPF1.ForeColor = Color.White;
@@ -378,9 +362,7 @@ namespace RMP_8
                     bHPF[q * 8 + i] = bHPF1;
 
                     Button bPol1 = new Button();
-                    bPol1.Anchor = (AnchorStyles)(
-                            ((AnchorStyles.Top | AnchorStyles.Bottom) |
-                              AnchorStyles.Left) | AnchorStyles.Right);
+                    bPol1.Anchor = AnchorStyles.Top | AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right;
                     bPol1.TextAlign = System.Drawing.ContentAlignment.MiddleCenter;
                     bPol1.BackColor = Color.Gray;
                     bPol1.ForeColor = Color.White;
@@ -394,9 +376,7 @@ namespace RMP_8
                     bPol[q * 8 + i] = bPol1;
 
                     Button bGC1 = new Button();
-                    bGC1.Anchor = (AnchorStyles)(
-                            ((AnchorStyles.Top | AnchorStyles.Bottom) |
-                              AnchorStyles.Left) | AnchorStyles.Right);
+                    bGC1.Anchor = AnchorStyles.Top | AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right;
                     bGC1.TextAlign = System.Drawing.ContentAlignment.MiddleCenter;
                     bGC1.BackColor = Color.Gray;
                     bGC1.Text = "GC";
@@ -409,7 +389,7 @@ namespace RMP_8
                     bGC[q * 8 + i] = bGC1;
 
                     TextBox gcText = new TextBox();
-                    gcText.Anchor = (AnchorStyles)((AnchorStyles.Top | AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right));
+                    gcText.Anchor = AnchorStyles.Top | AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right;
                     gcText.TextAlign = System.Windows.Forms.HorizontalAlignment.Center;
                     gcText.Font = new System.Drawing.Font(gcText.Font.Name, 12, gcText.Font.Style);
                     gcText.Visible = true;
@@ -423,9 +403,7 @@ namespace RMP_8
                     lGCText[q * 8 + i] = gcText;
 
                     Button LineBtn = new Button();
-                    LineBtn.Anchor = (AnchorStyles)(
-                            ((AnchorStyles.Top | AnchorStyles.Bottom) |
-                              AnchorStyles.Left) | AnchorStyles.Right);
+                    LineBtn.Anchor = AnchorStyles.Top | AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right;
                     LineBtn.TextAlign = System.Drawing.ContentAlignment.MiddleCenter;
                     LineBtn.BackColor = Color.Gray;
                     LineBtn.ForeColor = Color.White;
